@@ -23,6 +23,10 @@ namespace MiraTro
         MapLayer4Tiles,
         MapLayer4Shadow,
         MapLayer4Sprites,
+        /// <summary>
+        /// Enemy shots and missiles share the top sprite layer, so MapForeground keeps its value.
+        /// </summary>
+        MapProjectileLayer = MapLayer4Sprites,
         MapForeground,
         UI,
     }

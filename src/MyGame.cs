@@ -365,6 +365,10 @@ namespace MiraTro
                 renderedTopY = (int)((screenHeight - renderedHeight) / 2);
             }
 
+            // Call upon regular draw (which goes through the game's component list). It comes
+            // first, since the components draw into the render target that is composed below:
+            base.Draw(gameTime);
+
             // The back buffer has to be the active target before clearing, and Clear paints the
             // letterbox bars black.
             GraphicsDevice.SetRenderTarget(null);
@@ -382,9 +386,6 @@ namespace MiraTro
                 Color.White);
 
             SpriteBatch.End();
-
-            // Call upon regular draw (which goes through the game's component list):
-            base.Draw(gameTime);
         }
 
         public void SwitchToGameMode(GameMode newGameMode)
