@@ -307,7 +307,10 @@ namespace MiraTro
                             shot.UnprepareItem();
                             this.shots.RemoveAt(i);
 
+                            // DestroyPlayer unprepares every enemy, which empties this list, so
+                            // the loop ends here.
                             this.myLevelManager.DestroyPlayer();
+                            return;
                         }
                     }
                 }
@@ -371,7 +374,10 @@ namespace MiraTro
                             missile.UnprepareItem();
                             this.missiles.RemoveAt(i);
 
+                            // DestroyPlayer unprepares every enemy, which empties this list, so
+                            // the loop ends here.
                             this.myLevelManager.DestroyPlayer();
+                            return;
                         }
                     }
                 }

@@ -55,7 +55,9 @@ namespace MiraTro
         {
             MyGame = game;
             MyManager = manager;
-            string filename = string.Format("..\\..\\..\\..\\Levels\\level{0}.tmx", levelNr);
+            // The levels are copied beside the program, so they are found wherever it is started
+            // from.
+            string filename = System.IO.Path.Combine(AppContext.BaseDirectory, "Levels", string.Format("level{0}.tmx", levelNr));
             LoadXmlFile(filename);
         }
 

@@ -405,6 +405,8 @@ namespace MiraTro
         public void SwitchToTitleScreen()
         {
             SwitchToGameMode(GameMode.Title);
+            // The hiscore may have risen in play, so its digits are drawn anew.
+            UpdatePlayerHiscoreDisplay();
             ShowHiscoreSprites(true);
         }
 

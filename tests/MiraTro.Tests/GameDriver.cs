@@ -73,6 +73,61 @@ namespace MiraTro.Tests
             get { return Game.Components.OfType<MapManagerGameComponent>().Single(); }
         }
 
+        public LevelManager Level
+        {
+            get { return Get<LevelManager>(Map, "levelManager"); }
+        }
+
+        /// <summary>
+        /// Starts a new game from the title screen, with Start hovered, and waits out get-ready.
+        /// </summary>
+        public void StartGame()
+        {
+            Tap(Keys.K);
+            Frames(300);
+        }
+
+        /// <summary>
+        /// Restarts play on another level, as the game does after a level is cleared.
+        /// </summary>
+        public void JumpToLevel(int level)
+        {
+            Map.CurrentPlayerLevel = level;
+            Map.InitiateRestartLevel = true;
+            Frames(301);
+        }
+
+        /// <summary>
+        /// Climbs or sinks to the height and holds it, firing if asked, until the frames run out or
+        /// the condition holds; it tells which.
+        /// </summary>
+        public bool Fly(int frames, float height, bool fire, Func<bool> until)
+        {
+            for (int i = 0; i < frames; i++)
+            {
+                if (until())
+                {
+                    return true;
+                }
+
+                List<Keys> pressed = new List<Keys>();
+                if (fire)
+                {
+                    pressed.Add(Keys.K);
+                }
+                if (Level.PlayerMapHeight < height - 0.5f)
+                {
+                    pressed.Add(Keys.W);
+                }
+                else if (Level.PlayerMapHeight > height + 0.5f)
+                {
+                    pressed.Add(Keys.S);
+                }
+                Press(pressed.ToArray());
+            }
+            return until();
+        }
+
         public bool Visible(object owner, string spriteName)
         {
             return Get<SpriteGameVisual>(owner, spriteName).Visible;
