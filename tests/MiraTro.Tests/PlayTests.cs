@@ -163,6 +163,24 @@ namespace MiraTro.Tests
         }
 
         [Fact]
+        public void AnEnemyShotThatRunsOutOfTimeEndsInASmallExplosion()
+        {
+            using (GameDriver driver = new GameDriver())
+            {
+                driver.StartGame();
+                GroundEnemy turret = GameDriver.Get<List<GroundEnemy>>(driver.Level, "groundEnemyList").First(e => e.Type == GroundEnemyType.Turret1);
+                List<EnemyShot> shots = GameDriver.Get<List<EnemyShot>>(turret, "shots");
+                List<SmallExplosion> explosions = GameDriver.Get<List<SmallExplosion>>(turret, "smallExplosions");
+
+                // The shot flies at the height the player had; climbing away lets it pass.
+                Assert.True(driver.Fly(3000, 17, false, () => shots.Count > 0));
+                Assert.True(driver.Fly(200, 34, false, () => explosions.Count > 0));
+                Assert.Empty(shots);
+                Assert.Equal(0, driver.Map.EndRestartLevelFrameCounter);
+            }
+        }
+
+        [Fact]
         public void FlyingIntoATileCostsALifeAndTheLevelsScore()
         {
             using (GameDriver driver = new GameDriver())
