@@ -28,20 +28,6 @@ namespace MiraTro.Tests
 
         public GameDriver(string hiscoreText = null)
         {
-            PrepareStart(hiscoreText);
-            Game = new MyGame();
-            Game.IsFixedTimeStep = false;
-            Game.Exiting += (sender, args) => Exited = true;
-            keys = PressedKeys();
-            keys.Clear();
-            Game.RunOneFrame();
-        }
-
-        /// <summary>
-        /// Moves into a new folder, with hiscore.txt holding the text if one is given.
-        /// </summary>
-        public static void PrepareStart(string hiscoreText)
-        {
             Directory.SetCurrentDirectory(Directory.CreateTempSubdirectory("mira").FullName);
             if (hiscoreText != null)
             {
@@ -51,9 +37,15 @@ namespace MiraTro.Tests
             // Disposing a game shuts OpenAL down, and only a process's first game starts it again.
             typeof(SoundEffect).Assembly.GetType("Microsoft.Xna.Framework.Audio.OpenALSoundController")
                 .GetMethod("EnsureInitialized", AnyField).Invoke(null, null);
+            Game = new MyGame();
+            Game.IsFixedTimeStep = false;
+            Game.Exiting += (sender, args) => Exited = true;
+            keys = PressedKeys();
+            keys.Clear();
+            Game.RunOneFrame();
         }
 
-        public static List<Keys> PressedKeys()
+        private static List<Keys> PressedKeys()
         {
             return (List<Keys>)typeof(Keyboard).GetField("_keys", AnyField).GetValue(null);
         }
@@ -158,6 +150,17 @@ namespace MiraTro.Tests
             keys.Clear();
             keys.AddRange(pressed);
             Frames(1);
+        }
+
+        /// <summary>
+        /// Keeps the key down for the given frames.
+        /// </summary>
+        public void Hold(int frames, Keys key)
+        {
+            for (int i = 0; i < frames; i++)
+            {
+                Press(key);
+            }
         }
 
         /// <summary>

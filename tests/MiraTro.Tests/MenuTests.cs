@@ -56,10 +56,7 @@ namespace MiraTro.Tests
         {
             using (GameDriver driver = new GameDriver())
             {
-                for (int i = 0; i < 20; i++)
-                {
-                    driver.Press(Keys.D);
-                }
+                driver.Hold(20, Keys.D);
                 Assert.Equal(1, GameDriver.Get<int>(driver.Ui, "mainMenuHoveredIndex"));
             }
         }

@@ -54,10 +54,7 @@ namespace MiraTro.Tests
                 Vector2 anchor = driver.Map.PlayerScreenAnchorPosition;
                 Vector2 start = driver.Level.PlayerMapPosition;
                 float goalBar = GameDriver.Get<SpriteGameVisual>(driver.Map, "goalBarSprite").TargetPosition.Y;
-                for (int i = 0; i < 20; i++)
-                {
-                    driver.Press(Keys.D);
-                }
+                driver.Hold(20, Keys.D);
                 Vector2 moved = driver.Map.PlayerScreenAnchorPosition - anchor;
                 Assert.True(moved.X > 20);
                 Assert.Equal(moved.X / 2, moved.Y, 0.01f);
@@ -75,16 +72,10 @@ namespace MiraTro.Tests
             using (GameDriver driver = new GameDriver())
             {
                 driver.StartGame();
-                for (int i = 0; i < 100; i++)
-                {
-                    driver.Press(Keys.W);
-                }
+                driver.Hold(100, Keys.W);
                 Assert.Equal(driver.Map.PlayerMaxMapHeight, driver.Level.PlayerMapHeight);
 
-                for (int i = 0; i < 200; i++)
-                {
-                    driver.Press(Keys.S);
-                }
+                driver.Hold(200, Keys.S);
                 Assert.Equal(driver.Map.PlayerMinMapHeight, driver.Level.PlayerMapHeight);
             }
         }
@@ -130,10 +121,7 @@ namespace MiraTro.Tests
             using (GameDriver driver = new GameDriver())
             {
                 driver.StartGame();
-                for (int i = 0; i < 20; i++)
-                {
-                    driver.Press(Keys.D);
-                }
+                driver.Hold(20, Keys.D);
                 List<SmallExplosion> explosions = GameDriver.Get<List<SmallExplosion>>(driver.Level, "smallExplosions");
 
                 Assert.True(driver.Fly(600, 6, true, () => explosions.Count > 0));
@@ -187,10 +175,7 @@ namespace MiraTro.Tests
             {
                 driver.StartGame();
                 Assert.True(driver.Fly(600, 6, true, () => driver.Map.RequestedPlayerScore == 25));
-                for (int i = 0; i < 20; i++)
-                {
-                    driver.Press(Keys.D);
-                }
+                driver.Hold(20, Keys.D);
 
                 Assert.True(driver.Fly(4000, 0, false, () => driver.Map.EndRestartLevelFrameCounter > 0));
                 driver.Frames(181);
