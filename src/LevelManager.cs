@@ -63,7 +63,7 @@ namespace MiraTro
 
         public void SubUnprepare()
         {
-            foreach (MapTileItem mapItem in MapTileItems)
+            foreach (MapTileItem mapItem in MapTileItems ?? new MapTileItem[0])
             {
                 if (mapItem != null)
                 {
@@ -188,6 +188,8 @@ namespace MiraTro
             int nearestMapTileItemIndex = -1;
             float minDistance = int.MaxValue;
             float nearestHeightDiff = int.MaxValue;
+            if (!isValidLevelLoaded)
+                return -1;
 
             for (int i = 0; i < MapTileItems.Length; i++)
             {
@@ -304,6 +306,7 @@ namespace MiraTro
             catch (Exception ex)
             {
                 System.Diagnostics.Debug.WriteLine(ex.Message);
+                isValidLevelLoaded = false;
                 return false;
             }
             finally

@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
@@ -185,6 +187,37 @@ namespace MiraTro.Tests
                 Assert.Equal(1, driver.Map.CurrentPlayerLevel);
                 Assert.Equal(MapItemType.EnemyStructure, Tile(driver, 128).Type);
                 Assert.Equal(300, driver.Map.StartLevelFrameCounter);
+            }
+        }
+
+        [Theory]
+        [InlineData(null)]
+        [InlineData("<map width=\"12\" height=\"40\"><layer name=\"0\"><data>1,1</data></layer></map>")]
+        public void ALevelThatFailsToLoadIsFlownEmptyAndLeftForTheTitle(string levelText)
+        {
+            // No level 6 ships, so its file is missing unless the test writes one that breaks off
+            // while the map is built.
+            string file = Path.Combine(AppContext.BaseDirectory, "Levels", "level6.tmx");
+            using (GameDriver driver = new GameDriver())
+            {
+                if (levelText != null)
+                {
+                    File.WriteAllText(file, levelText);
+                }
+                try
+                {
+                    driver.StartGame();
+                    driver.JumpToLevel(6);
+                    Assert.False(driver.Level.IsValidLevelLoaded);
+
+                    driver.Fly(200, 6, true, () => false);
+                    driver.Tap(Keys.P, Keys.Escape);
+                    Assert.Equal(GameMode.Title, driver.Game.CurrentGameMode);
+                }
+                finally
+                {
+                    File.Delete(file);
+                }
             }
         }
 
