@@ -677,6 +677,12 @@ namespace MiraTro
                                 }
                                 if (nearestMapTile.LayerIndex == 0)
                                     BuildCraterInMap(nearestMapTileIndex);
+                                else
+                                {
+                                    // Above the floor no crater is left: the target is gone.
+                                    nearestMapTile.Type = MapItemType.Empty;
+                                    MyGame.Components.Remove(nearestMapTile.Sprite);
+                                }
                                 MyManager.RequestedPlayerScore += 25;
                             }
                             else if (nearestMapTile.Type == MapItemType.EnemyGround)
@@ -689,6 +695,12 @@ namespace MiraTro
                                 }
                                 if (nearestMapTile.LayerIndex == 0)
                                     BuildCraterInMap(nearestMapTileIndex);
+                                else
+                                {
+                                    // Above the floor no crater is left: the target is gone.
+                                    nearestMapTile.Type = MapItemType.Empty;
+                                    MyGame.Components.Remove(nearestMapTile.Sprite);
+                                }
                                 MyManager.RequestedPlayerScore += 25;
                                 DestroyGroundEnemy(nearestMapTileIndex);
                             }

@@ -11,8 +11,8 @@ namespace MiraTro.Tests
 {
     /// <summary>
     /// Plays the shipped levels. On level 1 a structure and a Turret1 lie on the flight line, and
-    /// an indestructible tile lies off it to the right; level 3 has a bunker and level 4 a rocket
-    /// launcher.
+    /// an indestructible tile lies off it to the right; level 2 has a structure on a block, on the
+    /// layer above the floor; level 3 has a bunker and level 4 a rocket launcher.
     /// </summary>
     public class PlayTests
     {
@@ -114,6 +114,23 @@ namespace MiraTro.Tests
                 Assert.Equal(GameMode.Title, driver.Game.CurrentGameMode);
                 digits = GameDriver.Get<SpriteGameVisual[]>(driver.Game, "playerHiscoreSprites");
                 Assert.Equal(new[] { 0, 0, 0, 0, 0, 5, 0 }, digits.Select(DigitShown));
+            }
+        }
+
+        [Fact]
+        public void AStructureShotOnAnUpperLayerIsGoneAndScoresOnce()
+        {
+            using (GameDriver driver = new GameDriver())
+            {
+                driver.StartGame();
+                driver.JumpToLevel(2);
+                MapTileItem tower = driver.Level.MapTileItems.Single(t => t != null && t.LayerIndex == 1);
+
+                Assert.True(driver.Fly(3000, 12, true, () => driver.Map.RequestedPlayerScore == 25));
+                driver.Fly(100, 12, true, () => false);
+                Assert.Equal(25, driver.Map.RequestedPlayerScore);
+                Assert.Equal(MapItemType.Empty, tower.Type);
+                Assert.DoesNotContain(tower.Sprite, driver.Game.Components);
             }
         }
 
