@@ -22,9 +22,8 @@ namespace MiraTro
             this.Enabled = true;
             // ‘Default’ update frequency can be changed.
             this.UpdateOrder = 1;
-            // A DrawOrder of 0 puts these visuals in the lowest draw position unless a subclass
-            // changes it.
-            this.DrawOrder = 0;
+            // The background layer is the lowest draw position, kept unless a subclass changes it.
+            this.DrawOrder = (int)DisplayLayer.VisualBackground;
         }
 
 

@@ -366,26 +366,21 @@ namespace MiraTro
 
             for (int layer = 0; layer <= 4; layer++)
             {
-                int drawOrder = 2;
                 DisplayLayer mapTileItemLayer = DisplayLayer.MapLayer0Tiles;
                 if (layer == 1)
                 {
-                    drawOrder = 5;
                     mapTileItemLayer = DisplayLayer.MapLayer1Tiles;
                 }
                 else if (layer == 2)
                 {
-                    drawOrder = 8;
                     mapTileItemLayer = DisplayLayer.MapLayer2Tiles;
                 }
                 else if (layer == 3)
                 {
-                    drawOrder = 11;
                     mapTileItemLayer = DisplayLayer.MapLayer3Tiles;
                 }
                 else if (layer == 4)
                 {
-                    drawOrder = 14;
                     mapTileItemLayer = DisplayLayer.MapLayer4Tiles;
                 }
                 for (int y = 0; y < MapHeight; y++)
@@ -410,9 +405,9 @@ namespace MiraTro
                             MapTileItems[itemTileIndex].HitPoints = 1;
 
                             MapTileItems[itemTileIndex].Sprite = new SpriteGameVisual(MyGame);
-                            MapTileItems[itemTileIndex].Sprite.DrawOrder = drawOrder;
+                            MapTileItems[itemTileIndex].Sprite.DrawOrder = (int)mapTileItemLayer;
                             MapTileItems[itemTileIndex].Sprite.Enabled = false;
-                            MapTileItems[itemTileIndex].Sprite.UpdateOrder = 1;
+                            MapTileItems[itemTileIndex].Sprite.UpdateOrder = (int)UpdateOrderLayer.MapSprites;
                             MapTileItems[itemTileIndex].Sprite.SourceImage = MyGame.TilesTexture;
                             MapTileItems[itemTileIndex].Sprite.SourceRectangle = new Rectangle((mapTileNr % 64) * 16, (mapTileNr / 64) * 16, 16, 16);
                             MapTileItems[itemTileIndex].Sprite.TargetPosition = new Vector2(0, 0);
@@ -517,9 +512,9 @@ namespace MiraTro
         private void BuildCraterInMap(int index)
         {
             MapTileItems[index].Type = MapItemType.Floor;
-            MapTileItems[index].Sprite.DrawOrder = 2;
+            MapTileItems[index].Sprite.DrawOrder = (int)DisplayLayer.MapLayer0Tiles;
             MapTileItems[index].Sprite.Enabled = false;
-            MapTileItems[index].Sprite.UpdateOrder = 1;
+            MapTileItems[index].Sprite.UpdateOrder = (int)UpdateOrderLayer.MapSprites;
             MapTileItems[index].Sprite.SourceImage = MyGame.TilesTexture;
             MapTileItems[index].Sprite.SourceRectangle = new Rectangle((craterTileNr % 64) * 16, (craterTileNr / 64) * 16, 16, 16);
             MapTileItems[index].Sprite.TargetPosition = new Vector2(0, 0);

@@ -79,7 +79,7 @@ namespace MiraTro {
 
             //necessary for any component
             Enabled = true;
-            UpdateOrder = 0; //default
+            UpdateOrder = (int)UpdateOrderLayer.First; //default
 
             //initialize game visuals
             InitializeSprites();
@@ -394,15 +394,15 @@ namespace MiraTro {
             //essentially, our minimum height is 7, and any 7 distances segment boundary delineates height progression
             int progress = (int)levelManager.PlayerMapHeight / 7;
             if (progress == 0) {
-                playerSprite.DrawOrder = 4;
+                playerSprite.DrawOrder = (int)DisplayLayer.MapLayer0Sprites;
             } else if (progress == 1) {
-                playerSprite.DrawOrder = 7;
+                playerSprite.DrawOrder = (int)DisplayLayer.MapLayer1Sprites;
             } else if (progress == 2) {
-                playerSprite.DrawOrder = 10;
+                playerSprite.DrawOrder = (int)DisplayLayer.MapLayer2Sprites;
             } else if (progress == 3) {
-                playerSprite.DrawOrder = 13;
+                playerSprite.DrawOrder = (int)DisplayLayer.MapLayer3Sprites;
             } else if (progress == 4) {
-                playerSprite.DrawOrder = 16;
+                playerSprite.DrawOrder = (int)DisplayLayer.MapLayer4Sprites;
             }
 
             playerShadowSprites[0].TargetPosition = new Vector2(PlayerScreenAnchorPosition.X - 8, PlayerScreenAnchorPosition.Y - 8);
@@ -492,15 +492,15 @@ namespace MiraTro {
         /// <summary>
         /// Creates every in-game sprite once and registers each one as a game component. Enabled =
         /// false means these components do not run their own Update. Draw order sets the layering:
-        /// shadows at 3, the player from 4 to 16, status bars and messages at 17, and digits and
-        /// life icons at 18.
+        /// shadows on MapLayer0Shadow, the player on a sprite layer by height, status bars and
+        /// messages on MapForeground, and digits and life icons on UI.
         /// </summary>
         private void InitializeSprites () {
             //player
             playerSprite = new SpriteGameVisual (myGame);
-            playerSprite.DrawOrder = 4;
+            playerSprite.DrawOrder = (int)DisplayLayer.MapLayer0Sprites;
             playerSprite.Enabled = false;
-            playerSprite.UpdateOrder = 1;
+            playerSprite.UpdateOrder = (int)UpdateOrderLayer.MapSprites;
             playerSprite.SourceImage = myGame.TilesTexture;
             playerSprite.SourceRectangle = new Rectangle (0, 20 * (int)playerScreenDims.Y, (int)playerScreenDims.X, (int)playerScreenDims.Y);
             playerSprite.TargetPosition = new Vector2 (0,0);
@@ -510,45 +510,45 @@ namespace MiraTro {
 
             playerShadowSprites = new SpriteGameVisual [5];
             playerShadowSprites[0] = new SpriteGameVisual (myGame);
-            playerShadowSprites[0].DrawOrder = 3;
+            playerShadowSprites[0].DrawOrder = (int)DisplayLayer.MapLayer0Shadow;
             playerShadowSprites[0].Enabled = false;
-            playerShadowSprites[0].UpdateOrder = 1;
+            playerShadowSprites[0].UpdateOrder = (int)UpdateOrderLayer.MapSprites;
             playerShadowSprites[0].SourceImage = myGame.TilesTexture;
             playerShadowSprites[0].SourceRectangle = new Rectangle (0 * tileSizeYLocal, 21 * tileSizeYLocal, tileSizeYLocal, tileSizeYLocal);
             playerShadowSprites[0].TargetPosition = new Vector2 (0,0);
             playerShadowSprites[0].TargetSize = new Vector2 (16,16);
             myGame.Components.Add(playerShadowSprites[0]);
             playerShadowSprites[1] = new SpriteGameVisual (myGame);
-            playerShadowSprites[1].DrawOrder = 3;
+            playerShadowSprites[1].DrawOrder = (int)DisplayLayer.MapLayer0Shadow;
             playerShadowSprites[1].Enabled = false;
-            playerShadowSprites[1].UpdateOrder = 1;
+            playerShadowSprites[1].UpdateOrder = (int)UpdateOrderLayer.MapSprites;
             playerShadowSprites[1].SourceImage = myGame.TilesTexture;
             playerShadowSprites[1].SourceRectangle = new Rectangle (1 * tileSizeYLocal, 21 * tileSizeYLocal, tileSizeYLocal, tileSizeYLocal);
             playerShadowSprites[1].TargetPosition = new Vector2 (0,0);
             playerShadowSprites[1].TargetSize = new Vector2 (16,16);
             myGame.Components.Add(playerShadowSprites[1]);
             playerShadowSprites[2] = new SpriteGameVisual (myGame);
-            playerShadowSprites[2].DrawOrder = 3;
+            playerShadowSprites[2].DrawOrder = (int)DisplayLayer.MapLayer0Shadow;
             playerShadowSprites[2].Enabled = false;
-            playerShadowSprites[2].UpdateOrder = 1;
+            playerShadowSprites[2].UpdateOrder = (int)UpdateOrderLayer.MapSprites;
             playerShadowSprites[2].SourceImage = myGame.TilesTexture;
             playerShadowSprites[2].SourceRectangle = new Rectangle (2 * tileSizeYLocal, 21 * tileSizeYLocal, tileSizeYLocal, tileSizeYLocal);
             playerShadowSprites[2].TargetPosition = new Vector2 (0,0);
             playerShadowSprites[2].TargetSize = new Vector2 (16,16);
             myGame.Components.Add(playerShadowSprites[2]);
             playerShadowSprites[3] = new SpriteGameVisual (myGame);
-            playerShadowSprites[3].DrawOrder = 3;
+            playerShadowSprites[3].DrawOrder = (int)DisplayLayer.MapLayer0Shadow;
             playerShadowSprites[3].Enabled = false;
-            playerShadowSprites[3].UpdateOrder = 1;
+            playerShadowSprites[3].UpdateOrder = (int)UpdateOrderLayer.MapSprites;
             playerShadowSprites[3].SourceImage = myGame.TilesTexture;
             playerShadowSprites[3].SourceRectangle = new Rectangle (3 * tileSizeYLocal, 21 * tileSizeYLocal, tileSizeYLocal, tileSizeYLocal);
             playerShadowSprites[3].TargetPosition = new Vector2 (0,0);
             playerShadowSprites[3].TargetSize = new Vector2 (16,16);
             myGame.Components.Add(playerShadowSprites[3]);
             playerShadowSprites[4] = new SpriteGameVisual (myGame);
-            playerShadowSprites[4].DrawOrder = 3;
+            playerShadowSprites[4].DrawOrder = (int)DisplayLayer.MapLayer0Shadow;
             playerShadowSprites[4].Enabled = false;
-            playerShadowSprites[4].UpdateOrder = 1;
+            playerShadowSprites[4].UpdateOrder = (int)UpdateOrderLayer.MapSprites;
             playerShadowSprites[4].SourceImage = myGame.TilesTexture;
             playerShadowSprites[4].SourceRectangle = new Rectangle (4 * tileSizeYLocal, 21 * tileSizeYLocal, tileSizeYLocal, tileSizeYLocal);
             playerShadowSprites[4].TargetPosition = new Vector2 (0,0);
@@ -558,7 +558,7 @@ namespace MiraTro {
             //UI
             //left health bar
             leftBarSprite = new SpriteGameVisual (myGame);
-            leftBarSprite.DrawOrder = 17;
+            leftBarSprite.DrawOrder = (int)DisplayLayer.MapForeground;
             leftBarSprite.Enabled = false;
             leftBarSprite.UpdateOrder = 1;
             leftBarSprite.SourceImage = myGame.IngameScreenTexture;
@@ -568,7 +568,7 @@ namespace MiraTro {
             myGame.Components.Add(leftBarSprite);
             //right health bar
             rightBarSprite = new SpriteGameVisual (myGame);
-            rightBarSprite.DrawOrder = 17;
+            rightBarSprite.DrawOrder = (int)DisplayLayer.MapForeground;
             rightBarSprite.Enabled = false;
             rightBarSprite.UpdateOrder = 1;
             rightBarSprite.SourceImage = myGame.IngameScreenTexture;
@@ -578,7 +578,7 @@ namespace MiraTro {
             myGame.Components.Add(rightBarSprite);
             //height bar
             heightBarSprite = new SpriteGameVisual (myGame);
-            heightBarSprite.DrawOrder = 17;
+            heightBarSprite.DrawOrder = (int)DisplayLayer.MapForeground;
             heightBarSprite.Enabled = false;
             heightBarSprite.UpdateOrder = 1;
             heightBarSprite.SourceImage = myGame.TilesTexture;
@@ -588,7 +588,7 @@ namespace MiraTro {
             myGame.Components.Add(heightBarSprite);
             //horizontal goal bar
             goalBarSprite = new SpriteGameVisual (myGame);
-            goalBarSprite.DrawOrder = 17;
+            goalBarSprite.DrawOrder = (int)DisplayLayer.MapForeground;
             goalBarSprite.Enabled = false;
             goalBarSprite.UpdateOrder = 1;
             goalBarSprite.SourceImage = myGame.TilesTexture;
@@ -601,7 +601,7 @@ namespace MiraTro {
             playerLifeSprites = new SpriteGameVisual [3];
             for (int i=0; i<=2; i++) {
                 playerLifeSprites[i] = new SpriteGameVisual (myGame);
-                playerLifeSprites[i].DrawOrder = 18;
+                playerLifeSprites[i].DrawOrder = (int)DisplayLayer.UI;
                 playerLifeSprites[i].Enabled = false;
                 playerLifeSprites[i].UpdateOrder = 1;
                 playerLifeSprites[i].SourceImage = myGame.TilesTexture;
@@ -614,7 +614,7 @@ namespace MiraTro {
             playerScoreSprites = new SpriteGameVisual [7];
             for (int i=0; i<=6; i++) {
                 playerScoreSprites[i] = new SpriteGameVisual (myGame);
-                playerScoreSprites[i].DrawOrder = 18;
+                playerScoreSprites[i].DrawOrder = (int)DisplayLayer.UI;
                 playerScoreSprites[i].Enabled = false;
                 playerScoreSprites[i].UpdateOrder = 1;
                 playerScoreSprites[i].SourceImage = myGame.TilesTexture;
@@ -627,7 +627,7 @@ namespace MiraTro {
             playerLevelSprites = new SpriteGameVisual [7];
             for (int i=0; i<=1; i++) {
                 playerLevelSprites[i] = new SpriteGameVisual (myGame);
-                playerLevelSprites[i].DrawOrder = 18;
+                playerLevelSprites[i].DrawOrder = (int)DisplayLayer.UI;
                 playerLevelSprites[i].Enabled = false;
                 playerLevelSprites[i].UpdateOrder = 1;
                 playerLevelSprites[i].SourceImage = myGame.TilesTexture;
@@ -640,7 +640,7 @@ namespace MiraTro {
             //IN GAME STATE MESSAGES:
             //get ready message
             getReadySprite = new SpriteGameVisual (myGame);
-            getReadySprite.DrawOrder = 17;
+            getReadySprite.DrawOrder = (int)DisplayLayer.MapForeground;
             getReadySprite.Enabled = false;
             getReadySprite.UpdateOrder = 1;
             getReadySprite.SourceImage = myGame.TilesTexture;
@@ -651,7 +651,7 @@ namespace MiraTro {
             myGame.Components.Add(getReadySprite);
             //paused message
             pausedSprite = new SpriteGameVisual (myGame);
-            pausedSprite.DrawOrder = 17;
+            pausedSprite.DrawOrder = (int)DisplayLayer.MapForeground;
             pausedSprite.Enabled = false;
             pausedSprite.UpdateOrder = 1;
             pausedSprite.SourceImage = myGame.TilesTexture;
@@ -662,7 +662,7 @@ namespace MiraTro {
             myGame.Components.Add(pausedSprite);
             //stage clear message
             stageClearSprite = new SpriteGameVisual (myGame);
-            stageClearSprite.DrawOrder = 17;
+            stageClearSprite.DrawOrder = (int)DisplayLayer.MapForeground;
             stageClearSprite.Enabled = false;
             stageClearSprite.UpdateOrder = 1;
             stageClearSprite.SourceImage = myGame.TilesTexture;

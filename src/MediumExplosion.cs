@@ -44,11 +44,11 @@ namespace MiraTro
                 MapItems[i].HitPoints = 1;
 
                 MapItems[i].Sprite = new SpriteGameVisual(myGame);
-                MapItems[i].Sprite.DrawOrder = 16;
+                MapItems[i].Sprite.DrawOrder = (int)DisplayLayer.MapLayer4Sprites;
                 // The sprite stays registered but takes no updates of its own; its owner places
                 // and shows it.
                 MapItems[i].Sprite.Enabled = false;
-                MapItems[i].Sprite.UpdateOrder = 1;
+                MapItems[i].Sprite.UpdateOrder = (int)UpdateOrderLayer.MapSprites;
                 MapItems[i].Sprite.SourceImage = myGame.TilesTexture;
                 // Frames sit side by side on the sheet row starting at y 176; frame 2 reads x 32,
                 // and the last frame ends at x 128.

@@ -236,7 +236,7 @@ namespace MiraTro
 
             // Create player "hiscore" text display:
             playerHiscoreTextSprite = new SpriteGameVisual(this);
-            playerHiscoreTextSprite.DrawOrder = 18; // Foreground UI layer.
+            playerHiscoreTextSprite.DrawOrder = (int)DisplayLayer.UI;
             playerHiscoreTextSprite.Enabled = false;
             playerHiscoreTextSprite.UpdateOrder = 1;
             playerHiscoreTextSprite.SourceImage = this.TilesTexture;
@@ -254,7 +254,7 @@ namespace MiraTro
             {
                 // Create score numbers.
                 playerHiscoreSprites[count] = new SpriteGameVisual(this);
-                playerHiscoreSprites[count].DrawOrder = 18; // Foreground UI layer.
+                playerHiscoreSprites[count].DrawOrder = (int)DisplayLayer.UI;
                 playerHiscoreSprites[count].Enabled = false;
                 playerHiscoreSprites[count].UpdateOrder = 1;
                 playerHiscoreSprites[count].SourceImage = this.TilesTexture;

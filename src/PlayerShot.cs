@@ -52,11 +52,11 @@ namespace MiraTro
                 MapItems[i].HitPoints = 1;
 
                 MapItems[i].Sprite = new SpriteGameVisual(myGame);
-                MapItems[i].Sprite.DrawOrder = 16;
+                MapItems[i].Sprite.DrawOrder = (int)DisplayLayer.MapProjectileLayer;
                 // Starts disabled so the shot does not update until it is fired; Visible stays
                 // true.
                 MapItems[i].Sprite.Enabled = false;
-                MapItems[i].Sprite.UpdateOrder = 1;
+                MapItems[i].Sprite.UpdateOrder = (int)UpdateOrderLayer.MapSprites;
                 MapItems[i].Sprite.SourceImage = myGame.TilesTexture;
                 // Frames sit side by side in the tile sheet: x = 16, 22, 28 at row 320, each 6 by
                 // 4 pixels.

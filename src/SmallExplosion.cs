@@ -44,11 +44,11 @@ namespace MiraTro
                 MapItems[i].HitPoints = 1;
 
                 MapItems[i].Sprite = new SpriteGameVisual(myGame);
-                MapItems[i].Sprite.DrawOrder = 16;
+                MapItems[i].Sprite.DrawOrder = (int)DisplayLayer.MapLayer4Sprites;
                 // The sprite is still registered as a component but takes no updates of its own;
                 // it is placed and shown by its owner.
                 MapItems[i].Sprite.Enabled = false;
-                MapItems[i].Sprite.UpdateOrder = 1;
+                MapItems[i].Sprite.UpdateOrder = (int)UpdateOrderLayer.MapSprites;
                 MapItems[i].Sprite.SourceImage = myGame.TilesTexture;
                 // Frames sit side by side on one sheet row starting at y 192; frame 3 reads the
                 // cell at x 24, and the last frame ends at x 72.

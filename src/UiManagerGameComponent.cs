@@ -82,15 +82,15 @@ namespace MiraTro
 
             // Initialize variables
             this.Enabled = true;
-            // With UpdateOrder 0 this component updates before the sprites, which use 1. The
+            // With UpdateOrder First this component updates before the sprites, which use 1. The
             // sprites are created with Enabled false, so they only draw and never update.
-            this.UpdateOrder = 0;
+            this.UpdateOrder = (int)UpdateOrderLayer.First;
 
             // Create visual info
             mainMenuStartSpriteNormal = new SpriteGameVisual(game);
-            // All menu sprites share DrawOrder 18. Overlapping pairs are told apart by Visible,
+            // All menu sprites share the UI layer. Overlapping pairs are told apart by Visible,
             // not by draw order.
-            mainMenuStartSpriteNormal.DrawOrder = 18;
+            mainMenuStartSpriteNormal.DrawOrder = (int)DisplayLayer.UI;
             mainMenuStartSpriteNormal.Enabled = false;
             mainMenuStartSpriteNormal.UpdateOrder = 1;
             mainMenuStartSpriteNormal.SourceImage = myGame.TilesTexture;
@@ -106,7 +106,7 @@ namespace MiraTro
             myGame.Components.Add(mainMenuStartSpriteNormal);
 
             mainMenuStartSpriteHovered = new SpriteGameVisual(game);
-            mainMenuStartSpriteHovered.DrawOrder = 18;
+            mainMenuStartSpriteHovered.DrawOrder = (int)DisplayLayer.UI;
             mainMenuStartSpriteHovered.Enabled = false;
             mainMenuStartSpriteHovered.UpdateOrder = 1;
             mainMenuStartSpriteHovered.SourceImage = myGame.TilesTexture;
@@ -117,7 +117,7 @@ namespace MiraTro
             myGame.Components.Add(mainMenuStartSpriteHovered);
 
             mainMenuHelpSpriteNormal = new SpriteGameVisual(game);
-            mainMenuHelpSpriteNormal.DrawOrder = 18;
+            mainMenuHelpSpriteNormal.DrawOrder = (int)DisplayLayer.UI;
             mainMenuHelpSpriteNormal.Enabled = false;
             mainMenuHelpSpriteNormal.UpdateOrder = 1;
             mainMenuHelpSpriteNormal.SourceImage = myGame.TilesTexture;
@@ -128,7 +128,7 @@ namespace MiraTro
             myGame.Components.Add(mainMenuHelpSpriteNormal);
 
             mainMenuHelpSpriteHovered = new SpriteGameVisual(game);
-            mainMenuHelpSpriteHovered.DrawOrder = 18;
+            mainMenuHelpSpriteHovered.DrawOrder = (int)DisplayLayer.UI;
             mainMenuHelpSpriteHovered.Enabled = false;
             mainMenuHelpSpriteHovered.UpdateOrder = 1;
             mainMenuHelpSpriteHovered.SourceImage = myGame.TilesTexture;
@@ -139,7 +139,7 @@ namespace MiraTro
             myGame.Components.Add(mainMenuHelpSpriteHovered);
 
             mainMenuConfigureSpriteNormal = new SpriteGameVisual(game);
-            mainMenuConfigureSpriteNormal.DrawOrder = 18;
+            mainMenuConfigureSpriteNormal.DrawOrder = (int)DisplayLayer.UI;
             mainMenuConfigureSpriteNormal.Enabled = false;
             mainMenuConfigureSpriteNormal.UpdateOrder = 1;
             mainMenuConfigureSpriteNormal.SourceImage = myGame.TilesTexture;
@@ -150,7 +150,7 @@ namespace MiraTro
             myGame.Components.Add(mainMenuConfigureSpriteNormal);
 
             mainMenuConfigureSpriteHovered = new SpriteGameVisual(game);
-            mainMenuConfigureSpriteHovered.DrawOrder = 18;
+            mainMenuConfigureSpriteHovered.DrawOrder = (int)DisplayLayer.UI;
             mainMenuConfigureSpriteHovered.Enabled = false;
             mainMenuConfigureSpriteHovered.UpdateOrder = 1;
             mainMenuConfigureSpriteHovered.SourceImage = myGame.TilesTexture;
@@ -161,7 +161,7 @@ namespace MiraTro
             myGame.Components.Add(mainMenuConfigureSpriteHovered);
 
             mainMenuQuitSpriteNormal = new SpriteGameVisual(game);
-            mainMenuQuitSpriteNormal.DrawOrder = 18;
+            mainMenuQuitSpriteNormal.DrawOrder = (int)DisplayLayer.UI;
             mainMenuQuitSpriteNormal.Enabled = false;
             mainMenuQuitSpriteNormal.UpdateOrder = 1;
             mainMenuQuitSpriteNormal.SourceImage = myGame.TilesTexture;
@@ -172,7 +172,7 @@ namespace MiraTro
             myGame.Components.Add(mainMenuQuitSpriteNormal);
 
             mainMenuQuitSpriteHovered = new SpriteGameVisual(game);
-            mainMenuQuitSpriteHovered.DrawOrder = 18;
+            mainMenuQuitSpriteHovered.DrawOrder = (int)DisplayLayer.UI;
             mainMenuQuitSpriteHovered.Enabled = false;
             mainMenuQuitSpriteHovered.UpdateOrder = 1;
             mainMenuQuitSpriteHovered.SourceImage = myGame.TilesTexture;
@@ -187,7 +187,7 @@ namespace MiraTro
             // the spot (72, 112), so they overlap. Only the one whose mode is active is meant to
             // be visible.
             helpMenuBackSpriteHovered = new SpriteGameVisual(game);
-            helpMenuBackSpriteHovered.DrawOrder = 18;
+            helpMenuBackSpriteHovered.DrawOrder = (int)DisplayLayer.UI;
             helpMenuBackSpriteHovered.Enabled = false;
             helpMenuBackSpriteHovered.UpdateOrder = 1;
             helpMenuBackSpriteHovered.SourceImage = myGame.TilesTexture;
@@ -199,7 +199,7 @@ namespace MiraTro
 
 
             gameOverMenuBackSpriteHovered = new SpriteGameVisual(game);
-            gameOverMenuBackSpriteHovered.DrawOrder = 18;
+            gameOverMenuBackSpriteHovered.DrawOrder = (int)DisplayLayer.UI;
             gameOverMenuBackSpriteHovered.Enabled = false;
             gameOverMenuBackSpriteHovered.UpdateOrder = 1;
             gameOverMenuBackSpriteHovered.SourceImage = myGame.TilesTexture;
@@ -210,7 +210,7 @@ namespace MiraTro
             myGame.Components.Add(gameOverMenuBackSpriteHovered);
 
             gameWinMenuBackSpriteHovered = new SpriteGameVisual(game);
-            gameWinMenuBackSpriteHovered.DrawOrder = 18;
+            gameWinMenuBackSpriteHovered.DrawOrder = (int)DisplayLayer.UI;
             gameWinMenuBackSpriteHovered.Enabled = false;
             gameWinMenuBackSpriteHovered.UpdateOrder = 1;
             gameWinMenuBackSpriteHovered.SourceImage = myGame.TilesTexture;
@@ -222,7 +222,7 @@ namespace MiraTro
 
 
             configureMenuSfxToggleOffSpriteNormal = new SpriteGameVisual(game);
-            configureMenuSfxToggleOffSpriteNormal.DrawOrder = 18;
+            configureMenuSfxToggleOffSpriteNormal.DrawOrder = (int)DisplayLayer.UI;
             configureMenuSfxToggleOffSpriteNormal.Enabled = false;
             configureMenuSfxToggleOffSpriteNormal.UpdateOrder = 1;
             configureMenuSfxToggleOffSpriteNormal.SourceImage = myGame.TilesTexture;
@@ -235,7 +235,7 @@ namespace MiraTro
             myGame.Components.Add(configureMenuSfxToggleOffSpriteNormal);
 
             configureMenuSfxToggleOffSpriteHovered = new SpriteGameVisual(game);
-            configureMenuSfxToggleOffSpriteHovered.DrawOrder = 18;
+            configureMenuSfxToggleOffSpriteHovered.DrawOrder = (int)DisplayLayer.UI;
             configureMenuSfxToggleOffSpriteHovered.Enabled = false;
             configureMenuSfxToggleOffSpriteHovered.UpdateOrder = 1;
             configureMenuSfxToggleOffSpriteHovered.SourceImage = myGame.TilesTexture;
@@ -246,7 +246,7 @@ namespace MiraTro
             myGame.Components.Add(configureMenuSfxToggleOffSpriteHovered);
 
             configureMenuSfxToggleOnSpriteNormal = new SpriteGameVisual(game);
-            configureMenuSfxToggleOnSpriteNormal.DrawOrder = 18;
+            configureMenuSfxToggleOnSpriteNormal.DrawOrder = (int)DisplayLayer.UI;
             configureMenuSfxToggleOnSpriteNormal.Enabled = false;
             configureMenuSfxToggleOnSpriteNormal.UpdateOrder = 1;
             configureMenuSfxToggleOnSpriteNormal.SourceImage = myGame.TilesTexture;
@@ -257,7 +257,7 @@ namespace MiraTro
             myGame.Components.Add(configureMenuSfxToggleOnSpriteNormal);
 
             configureMenuSfxToggleOnSpriteHovered = new SpriteGameVisual(game);
-            configureMenuSfxToggleOnSpriteHovered.DrawOrder = 18;
+            configureMenuSfxToggleOnSpriteHovered.DrawOrder = (int)DisplayLayer.UI;
             configureMenuSfxToggleOnSpriteHovered.Enabled = false;
             configureMenuSfxToggleOnSpriteHovered.UpdateOrder = 1;
             configureMenuSfxToggleOnSpriteHovered.SourceImage = myGame.TilesTexture;
@@ -268,7 +268,7 @@ namespace MiraTro
             myGame.Components.Add(configureMenuSfxToggleOnSpriteHovered);
 
             configureMenuMusicToggleOffSpriteNormal = new SpriteGameVisual(game);
-            configureMenuMusicToggleOffSpriteNormal.DrawOrder = 18;
+            configureMenuMusicToggleOffSpriteNormal.DrawOrder = (int)DisplayLayer.UI;
             configureMenuMusicToggleOffSpriteNormal.Enabled = false;
             configureMenuMusicToggleOffSpriteNormal.UpdateOrder = 1;
             configureMenuMusicToggleOffSpriteNormal.SourceImage = myGame.TilesTexture;
@@ -279,7 +279,7 @@ namespace MiraTro
             myGame.Components.Add(configureMenuMusicToggleOffSpriteNormal);
 
             configureMenuMusicToggleOffSpriteHovered = new SpriteGameVisual(game);
-            configureMenuMusicToggleOffSpriteHovered.DrawOrder = 18;
+            configureMenuMusicToggleOffSpriteHovered.DrawOrder = (int)DisplayLayer.UI;
             configureMenuMusicToggleOffSpriteHovered.Enabled = false;
             configureMenuMusicToggleOffSpriteHovered.UpdateOrder = 1;
             configureMenuMusicToggleOffSpriteHovered.SourceImage = myGame.TilesTexture;
@@ -290,7 +290,7 @@ namespace MiraTro
             myGame.Components.Add(configureMenuMusicToggleOffSpriteHovered);
 
             configureMenuMusicToggleOnSpriteNormal = new SpriteGameVisual(game);
-            configureMenuMusicToggleOnSpriteNormal.DrawOrder = 18;
+            configureMenuMusicToggleOnSpriteNormal.DrawOrder = (int)DisplayLayer.UI;
             configureMenuMusicToggleOnSpriteNormal.Enabled = false;
             configureMenuMusicToggleOnSpriteNormal.UpdateOrder = 1;
             configureMenuMusicToggleOnSpriteNormal.SourceImage = myGame.TilesTexture;
@@ -301,7 +301,7 @@ namespace MiraTro
             myGame.Components.Add(configureMenuMusicToggleOnSpriteNormal);
 
             configureMenuMusicToggleOnSpriteHovered = new SpriteGameVisual(game);
-            configureMenuMusicToggleOnSpriteHovered.DrawOrder = 18;
+            configureMenuMusicToggleOnSpriteHovered.DrawOrder = (int)DisplayLayer.UI;
             configureMenuMusicToggleOnSpriteHovered.Enabled = false;
             configureMenuMusicToggleOnSpriteHovered.UpdateOrder = 1;
             configureMenuMusicToggleOnSpriteHovered.SourceImage = myGame.TilesTexture;
@@ -312,7 +312,7 @@ namespace MiraTro
             myGame.Components.Add(configureMenuMusicToggleOnSpriteHovered);
 
             configureMenuBackSpriteNormal = new SpriteGameVisual(game);
-            configureMenuBackSpriteNormal.DrawOrder = 18;
+            configureMenuBackSpriteNormal.DrawOrder = (int)DisplayLayer.UI;
             configureMenuBackSpriteNormal.Enabled = false;
             configureMenuBackSpriteNormal.UpdateOrder = 1;
             configureMenuBackSpriteNormal.SourceImage = myGame.TilesTexture;
@@ -323,7 +323,7 @@ namespace MiraTro
             myGame.Components.Add(configureMenuBackSpriteNormal);
 
             configureMenuBackSpriteHovered = new SpriteGameVisual(game);
-            configureMenuBackSpriteHovered.DrawOrder = 18;
+            configureMenuBackSpriteHovered.DrawOrder = (int)DisplayLayer.UI;
             configureMenuBackSpriteHovered.Enabled = false;
             configureMenuBackSpriteHovered.UpdateOrder = 1;
             configureMenuBackSpriteHovered.SourceImage = myGame.TilesTexture;
