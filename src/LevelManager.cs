@@ -133,7 +133,7 @@ namespace MiraTro
             }
 
             UpdateMapBasedOnMapCenterPosition();
-            UpdatePlayerShotpBasedOnMapCenterPosition();
+            UpdatePlayerShotBasedOnMapCenterPosition();
             UpdateLargeExplosionBasedOnMapCenterPosition();
             UpdateMediumExplosionBasedOnMapCenterPosition();
             UpdateSmallExplosionBasedOnMapCenterPosition();
@@ -341,14 +341,14 @@ namespace MiraTro
                 {
                     if (childNode.Name == "data")
                     {
-                        //html xml format
-                        string crs = childNode.InnerText;
-                        string[] csrs = crs.Replace("\r\n", "").Split(',');
-                        int countCsrs = csrs.Count();
-                        int[] mapData = new int[countCsrs];
-                        for (int i = 0; i < countCsrs; i++)
+                        //tiled csv format
+                        string csv = childNode.InnerText;
+                        string[] csvValues = csv.Replace("\r\n", "").Split(',');
+                        int countCsvValues = csvValues.Count();
+                        int[] mapData = new int[countCsvValues];
+                        for (int i = 0; i < countCsvValues; i++)
                         {
-                            int gid = int.Parse(csrs[i]);
+                            int gid = int.Parse(csvValues[i]);
                             mapData[i] = (gid - 1); // we store as in tiled program coding
                         }
                         mapBinaryData[layer] = mapData;
@@ -601,7 +601,7 @@ namespace MiraTro
             playerShots.Add(playerShot);
         }
 
-        private void UpdatePlayerShotpBasedOnMapCenterPosition()
+        private void UpdatePlayerShotBasedOnMapCenterPosition()
         {
             if (playerShots.Count <= 0)
                 return;
@@ -781,16 +781,16 @@ namespace MiraTro
             {
                 for (int i = mediumExplosions.Count - 1; i >= 0; i--) //loop backwards when we removeAt(i) inside the loop
                 {
-                    MediumExplosion largeExplosion = mediumExplosions[i];
-                    if (largeExplosion.IsPlaying)
+                    MediumExplosion mediumExplosion = mediumExplosions[i];
+                    if (mediumExplosion.IsPlaying)
                     {
-                        largeExplosion.UpdateBasedOnMapCenterPosition(PlayerMapPosition, MapScreenCenterAnchorPosition);
-                        largeExplosion.Show(true);
+                        mediumExplosion.UpdateBasedOnMapCenterPosition(PlayerMapPosition, MapScreenCenterAnchorPosition);
+                        mediumExplosion.Show(true);
                     }
                     else
                     {
-                        largeExplosion.Show(false);
-                        largeExplosion.UnprepareItem();
+                        mediumExplosion.Show(false);
+                        mediumExplosion.UnprepareItem();
                         mediumExplosions.RemoveAt(i);
                     }
                 }
@@ -825,16 +825,16 @@ namespace MiraTro
             {
                 for (int i = smallExplosions.Count - 1; i >= 0; i--) //loop backwards when we removeAt(i) inside the loop
                 {
-                    SmallExplosion largeExplosion = smallExplosions[i];
-                    if (largeExplosion.IsPlaying)
+                    SmallExplosion smallExplosion = smallExplosions[i];
+                    if (smallExplosion.IsPlaying)
                     {
-                        largeExplosion.UpdateBasedOnMapCenterPosition(PlayerMapPosition, MapScreenCenterAnchorPosition);
-                        largeExplosion.Show(true);
+                        smallExplosion.UpdateBasedOnMapCenterPosition(PlayerMapPosition, MapScreenCenterAnchorPosition);
+                        smallExplosion.Show(true);
                     }
                     else
                     {
-                        largeExplosion.Show(false);
-                        largeExplosion.UnprepareItem();
+                        smallExplosion.Show(false);
+                        smallExplosion.UnprepareItem();
                         smallExplosions.RemoveAt(i);
                     }
                 }

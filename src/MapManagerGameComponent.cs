@@ -506,7 +506,7 @@ namespace MiraTro {
             playerSprite.TargetPosition = new Vector2 (0,0);
             playerSprite.TargetSize = new Vector2 (16,16);
             myGame.Components.Add(playerSprite);
-            int tileSizeYLocal = 16;
+            int tileSize = 16;
 
             playerShadowSprites = new SpriteGameVisual [5];
             playerShadowSprites[0] = new SpriteGameVisual (myGame);
@@ -514,7 +514,7 @@ namespace MiraTro {
             playerShadowSprites[0].Enabled = false;
             playerShadowSprites[0].UpdateOrder = (int)UpdateOrderLayer.MapSprites;
             playerShadowSprites[0].SourceImage = myGame.TilesTexture;
-            playerShadowSprites[0].SourceRectangle = new Rectangle (0 * tileSizeYLocal, 21 * tileSizeYLocal, tileSizeYLocal, tileSizeYLocal);
+            playerShadowSprites[0].SourceRectangle = new Rectangle (0 * tileSize, 21 * tileSize, tileSize, tileSize);
             playerShadowSprites[0].TargetPosition = new Vector2 (0,0);
             playerShadowSprites[0].TargetSize = new Vector2 (16,16);
             myGame.Components.Add(playerShadowSprites[0]);
@@ -523,7 +523,7 @@ namespace MiraTro {
             playerShadowSprites[1].Enabled = false;
             playerShadowSprites[1].UpdateOrder = (int)UpdateOrderLayer.MapSprites;
             playerShadowSprites[1].SourceImage = myGame.TilesTexture;
-            playerShadowSprites[1].SourceRectangle = new Rectangle (1 * tileSizeYLocal, 21 * tileSizeYLocal, tileSizeYLocal, tileSizeYLocal);
+            playerShadowSprites[1].SourceRectangle = new Rectangle (1 * tileSize, 21 * tileSize, tileSize, tileSize);
             playerShadowSprites[1].TargetPosition = new Vector2 (0,0);
             playerShadowSprites[1].TargetSize = new Vector2 (16,16);
             myGame.Components.Add(playerShadowSprites[1]);
@@ -532,7 +532,7 @@ namespace MiraTro {
             playerShadowSprites[2].Enabled = false;
             playerShadowSprites[2].UpdateOrder = (int)UpdateOrderLayer.MapSprites;
             playerShadowSprites[2].SourceImage = myGame.TilesTexture;
-            playerShadowSprites[2].SourceRectangle = new Rectangle (2 * tileSizeYLocal, 21 * tileSizeYLocal, tileSizeYLocal, tileSizeYLocal);
+            playerShadowSprites[2].SourceRectangle = new Rectangle (2 * tileSize, 21 * tileSize, tileSize, tileSize);
             playerShadowSprites[2].TargetPosition = new Vector2 (0,0);
             playerShadowSprites[2].TargetSize = new Vector2 (16,16);
             myGame.Components.Add(playerShadowSprites[2]);
@@ -541,7 +541,7 @@ namespace MiraTro {
             playerShadowSprites[3].Enabled = false;
             playerShadowSprites[3].UpdateOrder = (int)UpdateOrderLayer.MapSprites;
             playerShadowSprites[3].SourceImage = myGame.TilesTexture;
-            playerShadowSprites[3].SourceRectangle = new Rectangle (3 * tileSizeYLocal, 21 * tileSizeYLocal, tileSizeYLocal, tileSizeYLocal);
+            playerShadowSprites[3].SourceRectangle = new Rectangle (3 * tileSize, 21 * tileSize, tileSize, tileSize);
             playerShadowSprites[3].TargetPosition = new Vector2 (0,0);
             playerShadowSprites[3].TargetSize = new Vector2 (16,16);
             myGame.Components.Add(playerShadowSprites[3]);
@@ -550,7 +550,7 @@ namespace MiraTro {
             playerShadowSprites[4].Enabled = false;
             playerShadowSprites[4].UpdateOrder = (int)UpdateOrderLayer.MapSprites;
             playerShadowSprites[4].SourceImage = myGame.TilesTexture;
-            playerShadowSprites[4].SourceRectangle = new Rectangle (4 * tileSizeYLocal, 21 * tileSizeYLocal, tileSizeYLocal, tileSizeYLocal);
+            playerShadowSprites[4].SourceRectangle = new Rectangle (4 * tileSize, 21 * tileSize, tileSize, tileSize);
             playerShadowSprites[4].TargetPosition = new Vector2 (0,0);
             playerShadowSprites[4].TargetSize = new Vector2 (16,16);
             myGame.Components.Add(playerShadowSprites[4]);
