@@ -164,7 +164,7 @@ namespace MiraTro {
                         AllowUserInput = true;
                     }
 
-                    //glue refactor
+                    //toggle pause on each new press of the pause button
                     if (GamePausedReset && myGame.PausePressed) {
                         GamePaused = !GamePaused;
                         GamePausedReset = false;
@@ -313,7 +313,7 @@ namespace MiraTro {
                 ShowTilesForIngameMode(false);
             }
 
-            //a leaky abstraction is better than MasterComponent + Warning || zero parity / subUpdate
+            //the level manager updates in every mode and checks the mode itself
             if (levelManager != null) {
                 levelManager.SubUpdate();
             }
@@ -693,7 +693,6 @@ namespace MiraTro {
         private void RestartLevel () {
             //unload old map
             levelStartPlayerScore = CurrentPlayerScore;
-            //subWithSubPrepare and subWithSubUpdate heuristic
             if (levelManager != null) {
                 // The old map sprites have to be removed from the component list before the
                 // manager is dropped, otherwise they would keep drawing.
@@ -749,7 +748,7 @@ namespace MiraTro {
 
         public float GetLevelProgressFactor () {
             // This ranges from 0.2 at level 1 up to 1.0 at level 5.
-            return (float)CurrentPlayerLevel / (float)MaxPlayerLevel;
+            return (float)CurrentPlayerLevel / MaxPlayerLevel;
         }
 
         public float GetLevelProgressSpeedFactor () {

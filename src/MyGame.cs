@@ -326,8 +326,8 @@ namespace MiraTro
             float nativeResHeight = 144;
 
             // Determine actual resolution on screen (might be on tablet, window, etc).
-            float screenWidth = (float)GraphicsDevice.PresentationParameters.BackBufferWidth;
-            float screenHeight = (float)GraphicsDevice.PresentationParameters.BackBufferHeight;
+            float screenWidth = GraphicsDevice.PresentationParameters.BackBufferWidth;
+            float screenHeight = GraphicsDevice.PresentationParameters.BackBufferHeight;
 
             // Determine the final drawing area, by letterboxing. Due to how GB
             // aspect ratio works, the width is hitting a restriction early on, which
